@@ -4,10 +4,13 @@ using Microsoft.AppCenter.Crashes;
 using Microsoft.AppCenter.Push;
 using Plugin.LocalNotifications;
 using Prism;
+using Prism.Ioc;
 using Prism.Unity;
 using System;
 using System.Collections.Generic;
+using XMusicsLyrics.Dependencies;
 using XMusicsLyrics.Model;
+using XMusicsLyrics.Views;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -98,6 +101,24 @@ namespace XMusicsLyrics
 
         public static string BaseUrlSongLyrics = "http://www.songlyrics.com/";
         public static string BaseUrlSearchLyricsCom = "http://www.songlyrics.com/index.php?";
+
+        /// <summary>
+        /// The typed text is appended to this address.
+        /// </summary>
+        public static string BaseUrlSuggest = "http://suggestqueries.google.com/complete/search?client=firefox&output=json&q=";
+
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.RegisterForNavigation<NavigationPage>();
+            containerRegistry.RegisterForNavigation<MainPage>();
+            containerRegistry.RegisterForNavigation<HomeView>();
+            containerRegistry.RegisterForNavigation<SearchResultView>();
+            containerRegistry.RegisterForNavigation<LyricsView>();
+            containerRegistry.RegisterForNavigation<LibraryView>();
+            containerRegistry.RegisterForNavigation<SettingsView>();
+            containerRegistry.RegisterForNavigation<AboutView>();
+            containerRegistry.Register<ILyricManager, LyricManager>();
+        }
 
         protected override async void OnInitialized()
         {

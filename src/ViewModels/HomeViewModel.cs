@@ -53,7 +53,7 @@ namespace XMusicsLyrics.ViewModels
             if (Xamarin.Essentials.Connectivity.NetworkAccess == NetworkAccess.Internet)
             {
                 // The typed text is appended as is, with no URL encoding.
-                var url = "http://suggestqueries.google.com/complete/search?client=firefox&output=json&q=" + value;
+                var url = App.BaseUrlSuggest + value;
                 // One suggestions requester is reused: the first key press creates it and hooks
                 // the handler once, later presses only change its URL, so the handler never gets
                 // attached twice.

@@ -12,8 +12,8 @@ namespace Prism.Ioc
         /// <summary>Registers <typeparamref name="TTo"/> for <typeparamref name="TFrom"/>; a new instance each time.</summary>
         IContainerRegistry Register<TFrom, TTo>() where TTo : TFrom;
 
-        /// <summary>Makes a page navigable under <paramref name="name"/>, by default its type's Name.</summary>
-        IContainerRegistry RegisterForNavigation<TPage>(string name = null) where TPage : Page;
+        /// <summary>Makes a page navigable under its type's Name.</summary>
+        IContainerRegistry RegisterForNavigation<TPage>() where TPage : Page;
     }
 
     internal sealed class UnityContainerRegistry : IContainerRegistry
@@ -31,9 +31,9 @@ namespace Prism.Ioc
             return this;
         }
 
-        public IContainerRegistry RegisterForNavigation<TPage>(string name = null) where TPage : Page
+        public IContainerRegistry RegisterForNavigation<TPage>() where TPage : Page
         {
-            Routes[name ?? typeof(TPage).Name] = typeof(TPage);
+            Routes[typeof(TPage).Name] = typeof(TPage);
             return this;
         }
     }

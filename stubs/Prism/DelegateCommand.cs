@@ -9,7 +9,6 @@ namespace Prism.Commands
     {
         public event EventHandler CanExecuteChanged;
 
-        /// <summary>Raises CanExecuteChanged, on the calling thread.</summary>
         public void RaiseCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
 
         bool ICommand.CanExecute(object parameter) => CanExecuteWith(parameter);

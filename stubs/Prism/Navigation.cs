@@ -29,13 +29,7 @@ namespace Prism.Navigation
     /// <summary>Values handed to the view models of a navigation.</summary>
     public interface INavigationParameters : IEnumerable<KeyValuePair<string, object>>
     {
-        void Add(string key, object value);
-
         bool ContainsKey(string key);
-
-        int Count { get; }
-
-        IEnumerable<string> Keys { get; }
 
         /// <summary>The value for <paramref name="key"/>, or null.</summary>
         object this[string key] { get; }
@@ -49,10 +43,6 @@ namespace Prism.Navigation
         public void Add(string key, object value) => _entries.Add(new KeyValuePair<string, object>(key, value));
 
         public bool ContainsKey(string key) => _entries.Any(e => e.Key == key);
-
-        public int Count => _entries.Count;
-
-        public IEnumerable<string> Keys => _entries.Select(e => e.Key);
 
         public object this[string key] => _entries.FirstOrDefault(e => e.Key == key).Value;
 

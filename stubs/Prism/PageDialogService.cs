@@ -31,22 +31,19 @@ namespace Prism.Services
     /// <summary>An action sheet button made by one of the Create methods.</summary>
     public class ActionSheetButton : IActionSheetButton
     {
-        public string Text { get; private set; }
+        private ActionSheetButton(string text, Action action, bool isCancel) => (Text, Action, IsCancel) = (text, action, isCancel);
 
-        public bool IsCancel { get; private set; }
+        public string Text { get; }
 
-        public bool IsDestroy { get; private set; }
+        public bool IsCancel { get; }
 
-        public Action Action { get; private set; }
+        public bool IsDestroy => false;
 
-        public static IActionSheetButton CreateButton(string text, Action action) =>
-            new ActionSheetButton { Text = text, Action = action };
+        public Action Action { get; }
 
-        public static IActionSheetButton CreateCancelButton(string text, Action action) =>
-            new ActionSheetButton { Text = text, Action = action, IsCancel = true };
+        public static IActionSheetButton CreateButton(string text, Action action) => new ActionSheetButton(text, action, false);
 
-        public static IActionSheetButton CreateDestroyButton(string text, Action action) =>
-            new ActionSheetButton { Text = text, Action = action, IsDestroy = true };
+        public static IActionSheetButton CreateCancelButton(string text, Action action) => new ActionSheetButton(text, action, true);
     }
 
     internal sealed class PageDialogService : IPageDialogService
@@ -72,11 +69,10 @@ namespace Prism.Services
             button?.Action?.Invoke();
         }
 
-        /// <summary>MainPage (or its top modal), then the shown Detail or menu, then a NavigationPage's current page.</summary>
+        /// <summary>MainPage, then the shown Detail or menu, then a NavigationPage's current page.</summary>
         private Page TopPage()
         {
             var page = _application.MainPage;
-            page = page?.Navigation.ModalStack.LastOrDefault() ?? page;
             for (var inner = page; inner != null; inner = PageNavigator.ShownChild(inner, true))
                 page = inner;
             return page;

@@ -16,11 +16,7 @@ namespace Prism.Navigation
         private readonly PageNavigator _navigator;
         private readonly Page _page;
 
-        internal PageNavigationService(PageNavigator navigator, Page page)
-        {
-            _navigator = navigator;
-            _page = page;
-        }
+        internal PageNavigationService(PageNavigator navigator, Page page) => (_navigator, _page) = (navigator, page);
 
         public Task NavigateAsync(string name) => NavigateAsync(name, null);
 
@@ -57,39 +53,27 @@ namespace Prism.Navigation
         private readonly IUnityContainer _container;
         private readonly IDictionary<string, Type> _routes;
         private readonly ConditionalWeakTable<Page, object> _viewModels = new ConditionalWeakTable<Page, object>();
-        private readonly HashSet<NavigationPage> _watched = new HashSet<NavigationPage>();
 
-        internal PageNavigator(Application application, IUnityContainer container, IDictionary<string, Type> routes)
-        {
-            _application = application;
-            _container = container;
-            _routes = routes;
-        }
+        internal PageNavigator(Application application, IUnityContainer container, IDictionary<string, Type> routes) =>
+            (_application, _container, _routes) = (application, container, routes);
 
         internal async Task NavigateAsync(Page owner, string route, INavigationParameters parameters)
         {
             var names = route.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
-            if (names.Length == 0)
-                throw new ArgumentException($"'{route}' names no page.");
             var from = owner ?? _application.MainPage;
             var created = new List<Page>();
-            if (route.StartsWith("/") || from == null)
+            if (route.StartsWith("/") || from == null || from is FlyoutPage)
             {
-                var root = await BuildAsync(names, created);
-                var old = _application.MainPage;
-                await ChangeAsync(created, parameters, old, old, null, () =>
-                {
-                    _application.MainPage = root;
-                    return Task.CompletedTask;
-                });
-            }
-            else if (from is FlyoutPage flyout)
-            {
-                var detail = await BuildAsync(names, created);
-                var old = flyout.Detail;
+                // A new MainPage, or a new Detail of the owner's MasterDetailPage.
+                var flyout = route.StartsWith("/") ? null : from as FlyoutPage;
+                var page = await BuildAsync(names, created);
+                var old = flyout == null ? _application.MainPage : flyout.Detail;
                 await ChangeAsync(created, parameters, old, old, flyout, () =>
                 {
-                    flyout.Detail = detail;
+                    if (flyout == null)
+                        _application.MainPage = page;
+                    else
+                        flyout.Detail = page;
                     return Task.CompletedTask;
                 });
             }
@@ -97,8 +81,7 @@ namespace Prism.Navigation
             {
                 foreach (var name in names)
                     Create(PageType(name), created);
-                var covered = stack.CurrentPage;
-                await ChangeAsync(created, parameters, covered, null, null, async () =>
+                await ChangeAsync(created, parameters, stack.CurrentPage, null, null, async () =>
                 {
                     foreach (var page in created)
                         await stack.PushAsync(page, false);
@@ -110,25 +93,12 @@ namespace Prism.Navigation
             }
         }
 
-        /// <summary>Pops the top page (or all but the root) of the owner's NavigationPage.</summary>
+        /// <summary>Pops the top page (or all but the root) of the owner's NavigationPage; its Popped events tell the view models.</summary>
         internal async Task GoBackAsync(Page owner, bool toRoot)
         {
             var stack = StackOf(owner ?? _application.MainPage);
-            if (stack == null || stack.StackDepth < 2)
-                return;
-            var popped = stack.Navigation.NavigationStack.Skip(1).ToList();
-            if (!toRoot)
-            {
-                var page = await stack.PopAsync(false);
-                if (page != null && !_watched.Contains(stack))
-                    OnPopped(stack, new NavigationEventArgs(page));
-            }
-            else
-            {
-                await stack.PopToRootAsync(false);
-                if (!_watched.Contains(stack))
-                    OnPoppedToRoot(stack, new PoppedToRootEventArgs(stack.RootPage, popped));
-            }
+            if (stack?.StackDepth > 1)
+                await (toRoot ? stack.PopToRootAsync(false) : stack.PopAsync(false));
         }
 
         internal string GetNavigationUriPath()
@@ -136,9 +106,9 @@ namespace Prism.Navigation
             var names = new List<string>();
             for (var page = _application.MainPage; page != null; page = (page as FlyoutPage)?.Detail)
             {
-                names.Add(RouteName(page));
+                names.Add(page.GetType().Name);
                 if (page is NavigationPage stack)
-                    names.AddRange(stack.Navigation.NavigationStack.Select(RouteName));
+                    names.AddRange(stack.Navigation.NavigationStack.Select(p => p.GetType().Name));
             }
             return "/" + string.Join("/", names);
         }
@@ -148,10 +118,7 @@ namespace Prism.Navigation
             page is FlyoutPage flyout ? (menuWhenPresented && flyout.IsPresented ? flyout.Flyout : flyout.Detail)
             : (page as NavigationPage)?.CurrentPage;
 
-        /// <summary>
-        /// Creates the pages of a route: a NavigationPage gets the next page as its root and the
-        /// rest pushed; a MasterDetailPage gets the rest as its Detail.
-        /// </summary>
+        /// <summary>A NavigationPage gets the next page as its root and the rest pushed; a MasterDetailPage the rest as Detail.</summary>
         private async Task<Page> BuildAsync(IList<string> names, List<Page> created)
         {
             var type = PageType(names[0]);
@@ -192,16 +159,12 @@ namespace Prism.Navigation
             {
                 stack.Popped += OnPopped;
                 stack.PoppedToRoot += OnPoppedToRoot;
-                _watched.Add(stack);
             }
             created.Add(page);
             return page;
         }
 
-        /// <summary>
-        /// Tells the new pages they are coming, makes the change, tells the pages shown before
-        /// that they are covered, destroys the removed tree and tells the new pages they are shown.
-        /// </summary>
+        /// <summary>NavigatingTo (new pages), the change, NavigatedFrom (pages shown before), Destroy (removed tree), NavigatedTo.</summary>
         private async Task ChangeAsync(List<Page> created, INavigationParameters parameters, Page covered,
             Page removed, FlyoutPage target, Func<Task> change)
         {
@@ -234,10 +197,9 @@ namespace Prism.Navigation
 
         private void OnPoppedToRoot(object sender, NavigationEventArgs e)
         {
-            var popped = ((PoppedToRootEventArgs)e).PoppedPages.ToList();
-            Tell<INavigatedAware>(popped.LastOrDefault(), a => a.OnNavigatedFrom(new NavigationParameters()));
-            for (var i = popped.Count - 1; i >= 0; i--)
-                Destroy(popped[i]);
+            var popped = ((PoppedToRootEventArgs)e).PoppedPages.Reverse().ToList();
+            Tell<INavigatedAware>(popped.FirstOrDefault(), a => a.OnNavigatedFrom(new NavigationParameters()));
+            popped.ForEach(Destroy);
             Tell<INavigatedAware>(((NavigationPage)sender).CurrentPage, a => a.OnNavigatedTo(new NavigationParameters()));
         }
 
@@ -251,14 +213,14 @@ namespace Prism.Navigation
             foreach (var child in inside.Reverse())
                 Destroy(child);
             Tell<IDestructible>(page, d => d.Destroy());
-            if (page is NavigationPage watched && _watched.Remove(watched))
+            if (page is NavigationPage watched)
             {
                 watched.Popped -= OnPopped;
                 watched.PoppedToRoot -= OnPoppedToRoot;
             }
         }
 
-        /// <summary>Calls the view model this navigator gave the page, if it is a <typeparamref name="T"/>.</summary>
+        /// <summary>Calls the view model given to the page here (pages from XAML have none).</summary>
         private void Tell<T>(Page page, Action<T> action) where T : class
         {
             if (page != null && _viewModels.TryGetValue(page, out var viewModel) && viewModel is T target)
@@ -271,9 +233,6 @@ namespace Prism.Navigation
         private Type PageType(string name) =>
             _routes.TryGetValue(name, out var type) ? type
             : throw new InvalidOperationException($"'{name}' is not registered for navigation.");
-
-        private string RouteName(Page page) =>
-            _routes.FirstOrDefault(r => r.Value == page.GetType()).Key ?? page.GetType().Name;
 
         /// <summary>X.Views.HomeView -> X.ViewModels.HomeViewModel, X.Views.MainPage -> X.ViewModels.MainPageViewModel.</summary>
         private static Type ViewModelTypeOf(Type pageType)

@@ -141,7 +141,7 @@ namespace XMusicsLyrics.Tests
                 return writer.ToString();
         }
 
-        private static int FreePort()
+        internal static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();

@@ -98,21 +98,8 @@ namespace Phone
         void WalkRows(ListView list)
         {
             var rows = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
-            if (!list.IsGroupingEnabled)
-            {
-                for (int i = 0; i < rows.Count; i++)
-                    Row(list, 0, i, rows[i]);
-                return;
-            }
-            for (int g = 0; g < rows.Count; g++)
-            {
-                var group = rows.GetGroup(g);
-                var header = string.Join(" | ", Texts(group.HeaderContent));
-                if (header.Length > 0)
-                    Line(header);
-                for (int i = 0; i < group.Count; i++)
-                    Row(list, g, i, group[i]);
-            }
+            for (int i = 0; i < rows.Count; i++)
+                Row(list, 0, i, rows[i]);
         }
 
         void Row(ListView list, int group, int index, Cell cell)

@@ -102,13 +102,8 @@ namespace Phone
             _loop.Wake();
         }
 
-        /// <summary>The page the screen shows, at the root: the top modal page, else the app's MainPage.</summary>
-        Page RootPage()
-        {
-            var main = _app?.MainPage;
-            var modals = main?.Navigation.ModalStack;
-            return modals != null && modals.Count > 0 ? modals[modals.Count - 1] : main;
-        }
+        /// <summary>The page the screen shows, at the root: the app's MainPage.</summary>
+        Page RootPage() => _app?.MainPage;
 
         static Page TopPage(Page page)
         {
@@ -116,7 +111,6 @@ namespace Phone
             {
                 case FlyoutPage menu: return TopPage(menu.IsPresented ? menu.Flyout : menu.Detail);
                 case NavigationPage navigation: return TopPage(navigation.CurrentPage);
-                case MultiPage<Page> tabs: return TopPage(tabs.CurrentPage);
                 default: return page;
             }
         }
@@ -135,7 +129,6 @@ namespace Phone
                     AddShown(menu.Detail, pages);
                     break;
                 case NavigationPage navigation: AddShown(navigation.CurrentPage, pages); break;
-                case MultiPage<Page> tabs: AddShown(tabs.CurrentPage, pages); break;
             }
         }
 
@@ -149,7 +142,6 @@ namespace Phone
             {
                 case FlyoutPage menu: EnablePages(menu.Flyout); EnablePages(menu.Detail); break;
                 case NavigationPage navigation: foreach (var p in navigation.Navigation.NavigationStack) EnablePages(p); break;
-                case MultiPage<Page> tabs: foreach (var p in tabs.Children) EnablePages(p); break;
             }
         }
 
@@ -161,9 +153,6 @@ namespace Phone
                 var main = _app?.MainPage;
                 var now = new List<Page>();
                 EnablePages(main);
-                if (main != null)
-                    foreach (var modal in main.Navigation.ModalStack)
-                        EnablePages(modal);
                 AddShown(RootPage(), now);
                 var gone = _shown.Where(p => !now.Contains(p)).Reverse().ToList();
                 var came = now.Where(p => !_shown.Contains(p)).ToList();
@@ -225,13 +214,6 @@ namespace Phone
         bool Back()
         {
             var main = _app.MainPage;
-            var modals = main?.Navigation.ModalStack;
-            if (modals != null && modals.Count > 0)
-            {
-                if (!modals[modals.Count - 1].SendBackButtonPressed())
-                    _ = main.Navigation.PopModalAsync();
-                return true;
-            }
             // The open drawer closes first (the menu renderer takes the key).
             if (main is FlyoutPage menu && menu.IsPresented)
             {

@@ -19,8 +19,6 @@ namespace XMusicsLyrics.Tests
                 Assert.Contains(text, screen);
         });
 
-        internal static Func<string, string>[] Search(string query) => new[] { Type("entry:", query), Tap("Search") };
-
         [Fact]
         public void StartShowsHomeInsideTheMenuPage()
         {

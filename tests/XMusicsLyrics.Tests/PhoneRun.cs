@@ -40,7 +40,7 @@ namespace XMusicsLyrics.Tests
             Console.SetError(_errorsWriter);
         }
 
-        public SitesServer Sites { get; private set; }
+        public SitesServer Sites { get; }
 
         public string Output => Read(_outputWriter, _output);
 

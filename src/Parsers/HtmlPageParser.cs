@@ -298,10 +298,7 @@ namespace XMusicsLyrics.Parsers
                                     // The song name is taken from the thumbnail's alt text.
                                     var songName = htmlNodeItem2.Attributes["alt"].Value;
                                     songName = TitleCaseString(songName);
-                                    item.Title = WebUtility.HtmlDecode(artistName) + Environment.NewLine + WebUtility.HtmlDecode(songName);
-                                    // Title-casing again also affects the artist part of the
-                                    // joined title.
-                                    item.Title = TitleCaseString(item.Title);
+                                    item.Title = TitleCaseString(WebUtility.HtmlDecode(artistName)) + Environment.NewLine + WebUtility.HtmlDecode(songName);
                                     resultList.Add(item);
                                 }
                             }

@@ -39,9 +39,6 @@ namespace LyricsSites
             return new Catalog(songs);
         }
 
-        public Song? Find(string site, string id) =>
-            Songs.FirstOrDefault(s => s.Id == id && s.On(site));
-
         /// <summary>Songs on the site whose artist or title holds every word of the query.</summary>
         public List<Song> Search(string site, string? query)
         {

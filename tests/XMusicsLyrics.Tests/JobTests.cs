@@ -74,7 +74,7 @@ namespace XMusicsLyrics.Tests
                 Type("entry:", "tin orchard"), Tap("Search"), Shows("Paper Lanterns"),
                 Tap("Server2"), Check(screen =>
                 {
-                    Assert.Contains("Meadow", screen);
+                    Assert.Contains("Glass Meadow", screen);
                     Assert.DoesNotContain("Server2", screen);
                 }));
         }

@@ -69,9 +69,8 @@ namespace XMusicsLyrics.Parsers
                     var htmlNode = htmlBodyList.ElementAt(i);
                     var item = new LyricInfo() { Provider = LyricProvider.AZLyrics };
 
-                    // First() throws when a row has no link, which abandons the whole page rather
-                    // than skipping the row; the null check below never sees null.
-                    var htmlParentNode = htmlNode.Descendants().First(c => c.Name == "a");
+                    // A row without a link gives null and is skipped.
+                    var htmlParentNode = htmlNode.Descendants().FirstOrDefault(c => c.Name == "a");
                     if (htmlParentNode != null)
                     {
                         item.Link = htmlParentNode.Attributes["href"].Value;

@@ -72,12 +72,22 @@ namespace XMusicsLyrics.ViewModels
         /// </summary>
         private async void OnSupportCommand()
         {
-            await Email.ComposeAsync(new EmailMessage
+            try
             {
-                To = new List<string> {AppInfo.DeveloperEmail},
-                Subject = AppInfo.DisplayName + " - " + AppResources.Support,
-                Body = ""
-            });
+                await Email.ComposeAsync(new EmailMessage
+                {
+                    To = new List<string> {AppInfo.DeveloperEmail},
+                    Subject = AppInfo.DisplayName + " - " + AppResources.Support,
+                    Body = ""
+                });
+            }
+            catch (System.Exception e)
+            {
+                TrackError(e, new Dictionary<string, string>
+                {
+                    [nameof(AboutViewModel)] = nameof(OnSupportCommand)
+                });
+            }
         }
 
         public override void OnNavigatedFrom(INavigationParameters parameters)

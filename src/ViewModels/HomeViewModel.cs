@@ -52,8 +52,8 @@ namespace XMusicsLyrics.ViewModels
             // nothing.
             if (Xamarin.Essentials.Connectivity.NetworkAccess == NetworkAccess.Internet)
             {
-                // The typed text is appended as is, with no URL encoding.
-                var url = App.BaseUrlSuggest + value;
+                // The typed text is appended URL-encoded.
+                var url = App.BaseUrlSuggest + System.Net.WebUtility.UrlEncode(value);
                 // One suggestions requester is reused: the first key press creates it and hooks
                 // the handler once, later presses only change its URL, so the handler never gets
                 // attached twice.
@@ -98,6 +98,7 @@ namespace XMusicsLyrics.ViewModels
                     if (args?.Error != null)
                     {
                         IsBusy = false;
+                        SearchCommand.RaiseCanExecuteChanged();
                         await DialogService.DisplayAlertAsync(AppResources.Error, "An error occured. Please contact the support", AppResources.Close);
                     }
                     else if (args != null)

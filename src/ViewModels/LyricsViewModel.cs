@@ -105,7 +105,17 @@ namespace XMusicsLyrics.ViewModels
                 Subject = AppInfo.DisplayName + " - " + AppResources.Lyrics,
                 Body = strContent,
             };
-            await Email.ComposeAsync(message);
+            try
+            {
+                await Email.ComposeAsync(message);
+            }
+            catch (Exception e)
+            {
+                TrackError(e, new Dictionary<string, string>
+                {
+                    [nameof(LyricsViewModel)] = nameof(OnSendCommand)
+                });
+            }
         }
         private async void OnCopyCommand()
         {

@@ -110,19 +110,17 @@ namespace XMusicsLyrics.ViewModels
                 if (args == null) return;
 
                 var arrLyrics = HtmlPageParser.ParseHtmlPageResultSongLyrics(args.HtmlPage);
-                // The provider switches to SongLyrics even when no results are parsed. That way
-                // LyricsViewModel reads any selected result with the SongLyrics parser.
-                App.Provider = LyricProvider.SongLyrics;
 
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     IsBusy = false;
-                    OtherServerVisible = false;
 
-                    // A null or empty result leaves the earlier results in place. The other-server
-                    // button is still hidden.
+                    // A null or empty result leaves the earlier results, their provider and the
+                    // other-server button in place, so LyricsViewModel reads them with their parser.
                     if (arrLyrics != null && arrLyrics.Count > 0)
                     {
+                        App.Provider = LyricProvider.SongLyrics;
+                        OtherServerVisible = false;
                         SetDataSource(arrLyrics);
                     }
                 });
@@ -132,6 +130,12 @@ namespace XMusicsLyrics.ViewModels
                 TrackError(e, new Dictionary<string, string>
                 {
                     [nameof(SearchResultViewModel)] = nameof(ObjWebRequester_Completed)
+                });
+
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    IsBusy = false;
+                    DialogMessenger.DisplayUnexpectedError(DialogService);
                 });
             }
         }

@@ -71,80 +71,88 @@ namespace XMusicsLyrics.WebRequest
         }
 
         /// <summary>
-        /// Async void: exceptions from the network call are not caught here and Completed is then
-        /// never raised.
+        /// Async void: a failed network call is caught here and reported through Completed with its
+        /// Error set.
         /// </summary>
         public async void MakeRequest()
         {
             AppWebRequestEventArgs objArgs = new AppWebRequestEventArgs();
-            using (var handler = new HttpClientHandler())
+            try
             {
-                // The first request has no container; later ones reuse the cookies saved from the
-                // last successful GET.
-                if (_mobjCookieContainer != null)
+                using (var handler = new HttpClientHandler())
                 {
-                    handler.CookieContainer = _mobjCookieContainer;
-                }
-                handler.MaxAutomaticRedirections = 3;
-                handler.AllowAutoRedirect = true;
-                using (var httpClient = new HttpClient(handler))
-                {
-                    httpClient.DefaultRequestHeaders
-                        .Add("User-Agent", "Mozilla/5.0 (Windows NT 10.0) AppleWebKit/537.36 (KHTML, like Gecko) Chrome/42.0.2311.135 Safari/537.36 Edge/14.14393");
-                    httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-                    if (_mstrMethod == HttpMethod.Get)
+                    // The first request has no container; later ones reuse the cookies saved from the
+                    // last successful GET.
+                    if (_mobjCookieContainer != null)
                     {
-                        // The parameter string is appended directly, so the URL must already end
-                        // with the query separator, e.g. "?" plus "q=a+b".
-                        var uri = new System.Uri(_mstrUrl + DictToString(Parameters));
-                        var request = new HttpRequestMessage(_mstrMethod, uri);
-                        var response = await httpClient.SendAsync(request);
-                        if (response.StatusCode == System.Net.HttpStatusCode.OK || response.StatusCode == System.Net.HttpStatusCode.Created)
-                        {
-                            // Replaces the saved cookies with only those set by this response.
-                            _mobjCookieContainer = response.ReadCookies();
-                            var html = await response.Content.ReadAsStringAsync();
-                            objArgs.HtmlPage = WebUtility.HtmlDecode(html);
-                        }
-                        else
-                        {
-                            objArgs.HtmlPage = "";
-                            objArgs.Error = new Exception(response.ReasonPhrase);
-                        }
-                        //COMMENTS: CHeck and wait some milliseconds
-                        if (WaitBetweenRequest)
-                        {
-                            // The pause happens after the response is read but before Completed
-                            // fires, delaying the caller by 500 ms.
-                            await Task.Delay(500);
-                        }
+                        handler.CookieContainer = _mobjCookieContainer;
                     }
-                    else
+                    handler.MaxAutomaticRedirections = 3;
+                    handler.AllowAutoRedirect = true;
+                    using (var httpClient = new HttpClient(handler))
                     {
-                        var uri = new System.Uri(_mstrUrl);
-                        httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/x-www-form-urlencoded"));
-
-                        var data = new Dictionary<string, string>()
+                        httpClient.DefaultRequestHeaders
+                            .Add("User-Agent", "Mozilla/5.0 (Windows NT 10.0) AppleWebKit/537.36 (KHTML, like Gecko) Chrome/42.0.2311.135 Safari/537.36 Edge/14.14393");
+                        httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+                        if (_mstrMethod == HttpMethod.Get)
+                        {
+                            // The parameter string is appended directly, so the URL must already end
+                            // with the query separator, e.g. "?" plus "q=a+b".
+                            var uri = new System.Uri(_mstrUrl + DictToString(Parameters));
+                            var request = new HttpRequestMessage(_mstrMethod, uri);
+                            var response = await httpClient.SendAsync(request);
+                            if (response.StatusCode == System.Net.HttpStatusCode.OK || response.StatusCode == System.Net.HttpStatusCode.Created)
                             {
-                                {"query", Parameters["query"]}
-                            };
-                        var content = new FormUrlEncodedContent(data);
-                        var response = await httpClient.PostAsync(uri, content);
-
-                        if (response.IsSuccessStatusCode)
-                        {
-                            var responseContent = await response.Content.ReadAsStringAsync();
-                            // Unlike GET, the POST body is returned without HTML decoding.
-                            objArgs.HtmlPage = responseContent;
+                                // Replaces the saved cookies with only those set by this response.
+                                _mobjCookieContainer = response.ReadCookies();
+                                var html = await response.Content.ReadAsStringAsync();
+                                objArgs.HtmlPage = WebUtility.HtmlDecode(html);
+                            }
+                            else
+                            {
+                                objArgs.HtmlPage = "";
+                                objArgs.Error = new Exception(response.ReasonPhrase);
+                            }
+                            //COMMENTS: CHeck and wait some milliseconds
+                            if (WaitBetweenRequest)
+                            {
+                                // The pause happens after the response is read but before Completed
+                                // fires, delaying the caller by 500 ms.
+                                await Task.Delay(500);
+                            }
                         }
                         else
                         {
-                            objArgs.HtmlPage = "";
-                            objArgs.Error = new Exception(response.ReasonPhrase);
-                        }
-                    }
+                            var uri = new System.Uri(_mstrUrl);
+                            httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/x-www-form-urlencoded"));
 
+                            var data = new Dictionary<string, string>()
+                                {
+                                    {"query", Parameters["query"]}
+                                };
+                            var content = new FormUrlEncodedContent(data);
+                            var response = await httpClient.PostAsync(uri, content);
+
+                            if (response.IsSuccessStatusCode)
+                            {
+                                var responseContent = await response.Content.ReadAsStringAsync();
+                                // Unlike GET, the POST body is returned without HTML decoding.
+                                objArgs.HtmlPage = responseContent;
+                            }
+                            else
+                            {
+                                objArgs.HtmlPage = "";
+                                objArgs.Error = new Exception(response.ReasonPhrase);
+                            }
+                        }
+
+                    }
                 }
+            }
+            catch (Exception e)
+            {
+                objArgs.HtmlPage = "";
+                objArgs.Error = e;
             }
             Completed?.Invoke(this, objArgs);
         }
@@ -159,8 +167,8 @@ namespace XMusicsLyrics.WebRequest
             var strRes = new StringBuilder();
             foreach (var item in arrDict)
             {
-                // Keys and values are not URL-encoded; only spaces are turned into '+' below.
-                strRes.Append(item.Key + "=" + item.Value + "&");
+                // Values are URL-encoded, spaces becoming '+'; keys are sent as they are.
+                strRes.Append(item.Key + "=" + WebUtility.UrlEncode(item.Value) + "&");
             }
             // Drops the trailing '&'; the count check above keeps this from running on an empty
             // builder.

@@ -76,7 +76,7 @@ namespace LyricsSites
             var raw = request.RawUrl ?? "/";
             var q = raw.IndexOf('?');
             var path = q < 0 ? raw : raw[..q];
-            // The app sends query strings unencoded ('+' for spaces, other characters raw).
+            // The app sends query strings URL-encoded ('+' for spaces).
             var query = HttpUtility.ParseQueryString(q < 0 ? "" : raw[(q + 1)..]);
             var post = request.HttpMethod == "POST";
             var host = $"{request.Url?.Scheme ?? "http"}://{request.Headers["Host"] ?? request.Url?.Authority}";

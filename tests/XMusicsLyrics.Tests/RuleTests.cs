@@ -32,6 +32,15 @@ namespace XMusicsLyrics.Tests
         }
 
         [Fact]
+        public void AzLyricsResultsSkipARowWithoutALink()
+        {
+            const string page = "<html><body><div class=\"main-page\"><div class=\"row\"><div class=\"col\"><div class=\"panel\">"
+                + "<table class=\"table\"><tr><td>Song results:</td></tr><tr><td>More results</td></tr>"
+                + "<tr><td><a href=\"/northbound.html\">Ivo Renner</a> - <b>Northbound Static</b></td></tr></table></div></div></div></div></body></html>";
+            Assert.Equal("/northbound.html", Assert.Single(HtmlPageParser.ParseHtmlPageResultAzLyrics(page)).Link);
+        }
+
+        [Fact]
         public void TitleCaseKeepsSpacingAndLineBreaks()
         {
             Assert.Equal("Hello  World", HtmlPageParser.TitleCaseString("hELLO  wORLD"));
@@ -64,28 +73,32 @@ namespace XMusicsLyrics.Tests
         }
 
         [Fact]
-        public async Task GetSendsTheParametersJoinedWithSpacesAsPlus()
+        public async Task GetSendsTheParametersUrlEncodedWithSpacesAsPlus()
         {
             var listener = new HttpListener();
             var port = FreePort();
             listener.Prefixes.Add($"http://127.0.0.1:{port}/");
             listener.Start();
             var request = new AppWebRequest($"http://127.0.0.1:{port}/index.php?");
-            request.Parameters.Add("searchW", "tin orchard");
+            request.Parameters.Add("searchW", "tin & orchard");
             request.Parameters.Add("section", "search");
             var completed = Complete(request);
             var context = await listener.GetContextAsync();
-            Assert.Equal("/index.php?searchW=tin+orchard&section=search", context.Request.RawUrl);
+            Assert.Equal("/index.php?searchW=tin+%26+orchard&section=search", context.Request.RawUrl);
             context.Response.Close();
             await completed;
             listener.Stop();
         }
 
         [Fact]
-        public void AFailedSearchShowsTheErrorAlert()
+        public void AFailedSearchShowsTheErrorAlertAndSearchCanBeTriedAgain()
         {
             using var phone = new PhoneRun();
-            using var failing = phone.FailRequests();
+            using (phone.FailRequests())
+                phone.Run(
+                    Type("entry:", "marla"), Tap("Search"), Shows("An error occured. Please contact the support"),
+                    Tap("Close"), Check(screen => Assert.DoesNotContain("Search (disabled)", screen)));
+            // Nothing listens on the sites' port now, as when the network is down.
             phone.Run(Type("entry:", "marla"), Tap("Search"), Shows("An error occured. Please contact the support"));
         }
 
@@ -102,15 +115,12 @@ namespace XMusicsLyrics.Tests
         }
 
         [Fact]
-        public void Server2WithoutResultsKeepsTheResultsAndHides()
+        public void Server2WithoutResultsKeepsTheResultsTheirSiteAndTheButton()
         {
             using var phone = new PhoneRun();
             phone.Run(
-                Type("entry:", "copper"), Tap("Search"), Tap("Server2"), Check(screen =>
-                {
-                    Assert.Contains("Copper Skies", screen);
-                    Assert.DoesNotContain("Server2", screen);
-                }));
+                Type("entry:", "copper"), Tap("Search"), Tap("Server2"), Shows("Copper Skies", "Server2"),
+                Tap("Copper Skies"), Shows("Copper skies above the railway"));
         }
 
         private static Task<AppWebRequestEventArgs> Complete(AppWebRequest request)

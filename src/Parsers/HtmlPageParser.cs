@@ -31,11 +31,11 @@ namespace XMusicsLyrics.Parsers
                 stringArray[i] = firstChar + rest;
             }
             var newString = string.Join(" ", stringArray);
-            var s1 = "$%&/()=?";
+            var newLineMarker = "$%&/()=?";
             // Environment.NewLine is swapped for a marker before stray '\r' become spaces, then
             // restored, so real line breaks survive. If the text already holds the marker, that
             // text also turns into a newline.
-            return newString.Replace(Environment.NewLine, s1).Replace('\r', ' ').Replace(s1, Environment.NewLine);
+            return newString.Replace(Environment.NewLine, newLineMarker).Replace('\r', ' ').Replace(newLineMarker, Environment.NewLine);
         }
 
         /// <summary>
@@ -53,7 +53,7 @@ namespace XMusicsLyrics.Parsers
 
                 // First() throws when a level is absent, which sends a changed page layout to the
                 // catch block instead of returning a partial result.
-                var htmlBody = doc.DocumentNode.Descendants().First(
+                var rows = doc.DocumentNode.Descendants().First(
                               c => c.Name == "body")
                               .Descendants().First(c => c.Name == "div" && c.Attributes.Contains("class") && c.Attributes["class"].Value.Contains("main-page"))
                               .Descendants().First(c => c.Name == "div" && c.Attributes.Contains("class") && c.Attributes["class"].Value.Contains("row"))
@@ -62,24 +62,24 @@ namespace XMusicsLyrics.Parsers
                               .Descendants().First(c => c.Name == "table" && c.Attributes.Contains("class") && c.Attributes["class"].Value.Contains("table"))
                               .Descendants().Where(c => c.Name == "tr");
 
-                var htmlBodyList = htmlBody.ToList();
+                var rowList = rows.ToList();
                 // Starts at 1, so the first row is never read as a result.
-                for (int i = 1; i < htmlBodyList.Count; i++)
+                for (int i = 1; i < rowList.Count; i++)
                 {
-                    var htmlNode = htmlBodyList.ElementAt(i);
+                    var htmlNode = rowList.ElementAt(i);
                     var item = new LyricInfo() { Provider = LyricProvider.AZLyrics };
 
                     // A row without a link gives null and is skipped.
-                    var htmlParentNode = htmlNode.Descendants().FirstOrDefault(c => c.Name == "a");
-                    if (htmlParentNode != null)
+                    var link = htmlNode.Descendants().FirstOrDefault(c => c.Name == "a");
+                    if (link != null)
                     {
-                        item.Link = htmlParentNode.Attributes["href"].Value;
-                        var artistName = htmlParentNode.InnerText;
+                        item.Link = link.Attributes["href"].Value;
+                        var artistName = link.InnerText;
 
-                        var htmlNodeItem = htmlNode.Descendants().LastOrDefault(c => c.Name == "b");
-                        if (htmlNodeItem != null)
+                        var bold = htmlNode.Descendants().LastOrDefault(c => c.Name == "b");
+                        if (bold != null)
                         {
-                            var songName = TitleCaseString(htmlNodeItem.InnerText);
+                            var songName = TitleCaseString(bold.InnerText);
                             // The title is artist and song on two lines; LyricInfo.Title trims the
                             // joined value.
                             item.Title = WebUtility.HtmlDecode(artistName) + Environment.NewLine + WebUtility.HtmlDecode(songName);
@@ -160,17 +160,16 @@ namespace XMusicsLyrics.Parsers
                               c => c.Name == "body");
                 if (htmlBody == null) return emptyLyrictext;
 
-                var htmlBodyChild = htmlBody.Descendants().First(c => c.Name == "div" && c.Attributes.Contains("class") && c.Attributes["class"].Value.Contains("main-page"));
-                var htmlBodyChild2 = htmlBodyChild.Descendants().First(c => c.Name == "div" && c.Attributes.Contains("class") && c.Attributes["class"].Value.Contains("row"));
-                var htmlBodyChild3 = htmlBodyChild2.Descendants().First(c => c.Name == "div" && c.Attributes.Contains("class") && c.Attributes["class"].Value.Contains("col-xs-12 col-lg-8 text-center"));
+                var mainPage = htmlBody.Descendants().First(c => c.Name == "div" && c.Attributes.Contains("class") && c.Attributes["class"].Value.Contains("main-page"));
+                var row = mainPage.Descendants().First(c => c.Name == "div" && c.Attributes.Contains("class") && c.Attributes["class"].Value.Contains("row"));
+                var centeredColumn = row.Descendants().First(c => c.Name == "div" && c.Attributes.Contains("class") && c.Attributes["class"].Value.Contains("col-xs-12 col-lg-8 text-center"));
                 // The lyrics sit in the last attribute-less div within the centered column.
-                var htmlNodeItem = htmlBodyChild3.Descendants().LastOrDefault(c => c.Name == "div" && c.HasAttributes == false);
+                var htmlNodeItem = centeredColumn.Descendants().LastOrDefault(c => c.Name == "div" && c.HasAttributes == false);
                 if (htmlNodeItem == null) return emptyLyrictext;
 
                 // Tags are stripped before decoding, so encoded markup such as &lt;b&gt; is kept
                 // as text; the comment pass then removes any comments the decoding exposes.
-                var artist = StripHtmlCommentTagsRegexCompiled(WebUtility.HtmlDecode(StripHtmlTagsRegexCompiled(htmlNodeItem.InnerText, string.Empty)), string.Empty).TrimStart();
-                return artist;
+                return StripHtmlCommentTagsRegexCompiled(WebUtility.HtmlDecode(StripHtmlTagsRegexCompiled(htmlNodeItem.InnerText, string.Empty)), string.Empty).TrimStart();
             }
             catch (Exception ex)
             {
@@ -187,9 +186,9 @@ namespace XMusicsLyrics.Parsers
         {
             try
             {
-                var d = new HtmlAgilityPack.HtmlDocument();
-                d.LoadHtml(strHtml);
-                var htmlBody = d.DocumentNode?.Descendants().FirstOrDefault(
+                var doc = new HtmlAgilityPack.HtmlDocument();
+                doc.LoadHtml(strHtml);
+                var htmlBody = doc.DocumentNode?.Descendants().FirstOrDefault(
                                 c => c.Id == "mainct");
                 if (htmlBody == null) return "Error";
 
@@ -210,23 +209,23 @@ namespace XMusicsLyrics.Parsers
                         htmlImg.Remove();
                     }
 
-                    var artist1 = htmlBodyItem.InnerHtml;
+                    var lyricsHtml = htmlBodyItem.InnerHtml;
                     // Cuts the text at the marker, dropping the image block and whatever follows
                     // it.
-                    if (artist1.Contains("@REMOVE@")) artist1 = artist1.Substring(0, artist1.IndexOf("@REMOVE@", StringComparison.InvariantCultureIgnoreCase));
-                    if (artist1.Contains("<br><br>")) artist1 = artist1.Replace("<br><br>", Environment.NewLine + Environment.NewLine);
+                    if (lyricsHtml.Contains("@REMOVE@")) lyricsHtml = lyricsHtml.Substring(0, lyricsHtml.IndexOf("@REMOVE@", StringComparison.InvariantCultureIgnoreCase));
+                    if (lyricsHtml.Contains("<br><br>")) lyricsHtml = lyricsHtml.Replace("<br><br>", Environment.NewLine + Environment.NewLine);
                     // Drops the credits section that begins with this label.
-                    if (artist1.Contains("Song writer(s):")) artist1 = artist1.Substring(0, artist1.IndexOf("Song writer(s):", StringComparison.InvariantCultureIgnoreCase));
+                    if (lyricsHtml.Contains("Song writer(s):")) lyricsHtml = lyricsHtml.Substring(0, lyricsHtml.IndexOf("Song writer(s):", StringComparison.InvariantCultureIgnoreCase));
 
-                    var artist2 = (WebUtility.HtmlDecode(StripHtmlTagsRegexCompiled(artist1, string.Empty)));
+                    var lyrics = WebUtility.HtmlDecode(StripHtmlTagsRegexCompiled(lyricsHtml, string.Empty));
 
-                    if (artist2.Contains("©")) artist2 = artist2.Substring(0, artist2.IndexOf("©", StringComparison.InvariantCultureIgnoreCase));
+                    if (lyrics.Contains("©")) lyrics = lyrics.Substring(0, lyrics.IndexOf("©", StringComparison.InvariantCultureIgnoreCase));
 
-                    artist2 = artist2.Trim();
+                    lyrics = lyrics.Trim();
                     // Drops the first line. IndexOf returns -1 when there is no newline, so
                     // Substring throws and the catch returns the error text.
-                    artist2 = artist2.Substring(artist2.IndexOf(Environment.NewLine, StringComparison.InvariantCultureIgnoreCase));
-                    return artist2;
+                    lyrics = lyrics.Substring(lyrics.IndexOf(Environment.NewLine, StringComparison.InvariantCultureIgnoreCase));
+                    return lyrics;
                 }
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(new Exception("ParseTextFromHtmlPhoneLyrics - Parse Error"), new Dictionary<string, string>() { { "HtmlPageParser", "ParseTextFromHtmlPhoneLyrics" } });
                 return Strings.AppResources.Error;
@@ -266,36 +265,36 @@ namespace XMusicsLyrics.Parsers
                 if (doc.DocumentNode == null) return resultList;
 
                 // Id gives an empty string when absent, so Contains is never called on null.
-                var htmlBody = doc.DocumentNode.Descendants().First(
+                var results = doc.DocumentNode.Descendants().First(
                               c => c.Name == "body")
                               .Descendants().First(c => c.Name == "div" && c.Id.Contains("wrapper"))
                               .Descendants().First(c => c.Name == "div" && c.Attributes.Contains("class") && c.Attributes["class"].Value.Contains("wrapper-inner"))
                               .Descendants().First(c => c.Name == "div" && c.Attributes.Contains("class") && c.Attributes["class"].Value.Contains("coltwo-wide-2"))
                               .Descendants().Where(c => c.Name == "div" && c.Attributes.Contains("class") && c.Attributes["class"].Value.Contains("serpresult")).ToList();
 
-                for (int i = 0; i < htmlBody.Count; i++)
+                for (int i = 0; i < results.Count; i++)
                 {
-                    var htmlNode = htmlBody.ElementAt(i);
+                    var htmlNode = results.ElementAt(i);
                     var item = new LyricInfo() { Provider = LyricProvider.SongLyrics };
 
-                    var htmlParentNode = htmlNode.Descendants().FirstOrDefault(c => c.Name == "h3");
-                    if (htmlParentNode != null)
+                    var heading = htmlNode.Descendants().FirstOrDefault(c => c.Name == "h3");
+                    if (heading != null)
                     {
-                        var htmlNodeItem1 = htmlParentNode.Descendants().FirstOrDefault(c => c.Name == "a");
-                        if (htmlNodeItem1 != null)
+                        var headingLink = heading.Descendants().FirstOrDefault(c => c.Name == "a");
+                        if (headingLink != null)
                         {
-                            item.Link = htmlNodeItem1.Attributes["href"].Value;
+                            item.Link = headingLink.Attributes["href"].Value;
 
-                            var artistName = htmlParentNode.InnerText;
+                            var artistName = heading.InnerText;
 
-                            var htmlNodeItem = htmlNode.Descendants().FirstOrDefault(c => c.Name == "a");
-                            if (htmlNodeItem != null)
+                            var link = htmlNode.Descendants().FirstOrDefault(c => c.Name == "a");
+                            if (link != null)
                             {
-                                var htmlNodeItem2 = htmlNodeItem.Descendants().FirstOrDefault(c => c.Name == "img");
-                                if (htmlNodeItem2 != null)
+                                var thumbnail = link.Descendants().FirstOrDefault(c => c.Name == "img");
+                                if (thumbnail != null)
                                 {
                                     // The song name is taken from the thumbnail's alt text.
-                                    var songName = htmlNodeItem2.Attributes["alt"].Value;
+                                    var songName = thumbnail.Attributes["alt"].Value;
                                     songName = TitleCaseString(songName);
                                     item.Title = TitleCaseString(WebUtility.HtmlDecode(artistName)) + Environment.NewLine + WebUtility.HtmlDecode(songName);
                                     resultList.Add(item);
@@ -330,17 +329,16 @@ namespace XMusicsLyrics.Parsers
                               c => c.Name == "body");
                 if (htmlBody == null) return emptyLyrictext;
 
-                var htmlBodyChild = htmlBody.Descendants().First(c => c.Name == "div" && c.Id.Contains("wrapper"));
-                var htmlBodyChild2 = htmlBodyChild.Descendants().First(c => c.Name == "div" && c.Id.Contains("colone-container"));
-                var htmlBodyChild3 = htmlBodyChild2.Descendants().First(c => c.Name == "div" && c.Attributes.Contains("class") && c.Attributes["class"].Value.Contains("col-one col-one-leftad"));
-                var htmlBodyChild4 = htmlBodyChild3.Descendants().First(c => c.Name == "div" && c.Id.Contains("songLyricsContainer"));
-                var htmlBodyChild5 = htmlBodyChild4.Descendants().First(c => c.Name == "div" && c.Id.Contains("songLyricsDiv-outer"));
-                var htmlNodeItem = htmlBodyChild5.Descendants().LastOrDefault(c => c.Name == "p" && c.Id.Contains("songLyricsDiv"));
+                var wrapper = htmlBody.Descendants().First(c => c.Name == "div" && c.Id.Contains("wrapper"));
+                var columnContainer = wrapper.Descendants().First(c => c.Name == "div" && c.Id.Contains("colone-container"));
+                var column = columnContainer.Descendants().First(c => c.Name == "div" && c.Attributes.Contains("class") && c.Attributes["class"].Value.Contains("col-one col-one-leftad"));
+                var lyricsContainer = column.Descendants().First(c => c.Name == "div" && c.Id.Contains("songLyricsContainer"));
+                var lyricsOuter = lyricsContainer.Descendants().First(c => c.Name == "div" && c.Id.Contains("songLyricsDiv-outer"));
+                var htmlNodeItem = lyricsOuter.Descendants().LastOrDefault(c => c.Name == "p" && c.Id.Contains("songLyricsDiv"));
                 if (htmlNodeItem == null) return emptyLyrictext;
 
                 // The same strip, decode and comment pass as the AZLyrics lyrics.
-                var artist = StripHtmlCommentTagsRegexCompiled(WebUtility.HtmlDecode(StripHtmlTagsRegexCompiled(htmlNodeItem.InnerText, string.Empty)), string.Empty).TrimStart();
-                return artist;
+                return StripHtmlCommentTagsRegexCompiled(WebUtility.HtmlDecode(StripHtmlTagsRegexCompiled(htmlNodeItem.InnerText, string.Empty)), string.Empty).TrimStart();
             }
             catch (Exception ex)
             {

@@ -22,7 +22,7 @@ namespace XMusicsLyrics.WebRequest
     {
         #region Private members
         private CookieContainer _mobjCookieContainer;
-        private HttpMethod _mstrMethod;
+        private HttpMethod _mobjMethod;
         private string _mstrUrl;
         #endregion
 
@@ -35,7 +35,7 @@ namespace XMusicsLyrics.WebRequest
 
             // Parameters is still null here, so this always creates an empty dictionary.
             InitializeObjectRequest();
-            _mstrMethod = HttpMethod.Get;
+            _mobjMethod = HttpMethod.Get;
         }
         #endregion
 
@@ -94,12 +94,12 @@ namespace XMusicsLyrics.WebRequest
                         httpClient.DefaultRequestHeaders
                             .Add("User-Agent", "Mozilla/5.0 (Windows NT 10.0) AppleWebKit/537.36 (KHTML, like Gecko) Chrome/42.0.2311.135 Safari/537.36 Edge/14.14393");
                         httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-                        if (_mstrMethod == HttpMethod.Get)
+                        if (_mobjMethod == HttpMethod.Get)
                         {
                             // The parameter string is appended directly, so the URL must already end
                             // with the query separator, e.g. "?" plus "q=a+b".
                             var uri = new System.Uri(_mstrUrl + DictToString(Parameters));
-                            var request = new HttpRequestMessage(_mstrMethod, uri);
+                            var request = new HttpRequestMessage(_mobjMethod, uri);
                             var response = await httpClient.SendAsync(request);
                             if (response.StatusCode == System.Net.HttpStatusCode.OK || response.StatusCode == System.Net.HttpStatusCode.Created)
                             {
@@ -184,9 +184,9 @@ namespace XMusicsLyrics.WebRequest
             _mstrUrl = url;
         }
 
-        public void SetMethod(HttpMethod strMethod)
+        public void SetMethod(HttpMethod method)
         {
-            _mstrMethod = strMethod;
+            _mobjMethod = method;
         }
     }
 }

@@ -100,7 +100,7 @@ namespace XMusicsLyrics
         public static string BaseurlLinkPhoneLyrics = "https://phonelyrics.com";
 
         public static string BaseUrlSongLyrics = "http://www.songlyrics.com/";
-        public static string BaseUrlSearchLyricsCom = "http://www.songlyrics.com/index.php?";
+        public static string BaseUrlSearchSongLyrics = "http://www.songlyrics.com/index.php?";
 
         /// <summary>
         /// The typed text is appended to this address.

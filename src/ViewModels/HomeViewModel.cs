@@ -30,7 +30,7 @@ namespace XMusicsLyrics.ViewModels
             Title = AppResources.Home;
             SearchCommand = new DelegateCommand(OnSearchCommand, CanSearchCommand);
             // Main request
-            _mobjRequester = new AppWebRequest(App.BaseUrlSearchLyricsCom);
+            _mobjRequester = new AppWebRequest(App.BaseUrlSearchSongLyrics);
             // This second assignment replaces the first requester, so searches start against the
             // PhoneLyrics URL, matching the provider set in OnSearchCommand.
             _mobjRequester = new AppWebRequest(App.BaseUrlSearchPhoneLyrics);

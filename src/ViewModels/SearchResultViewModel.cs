@@ -74,7 +74,7 @@ namespace XMusicsLyrics.ViewModels
             // ObjWebRequester_Completed clears the busy state on success or error.
             IsBusy = true;
 
-            var objWebRequester = new AppWebRequest(App.BaseUrlSearchLyricsCom);
+            var objWebRequester = new AppWebRequest(App.BaseUrlSearchSongLyrics);
             objWebRequester.Completed += ObjWebRequester_Completed;
             objWebRequester.InitializeObjectRequest();
             // These are the form fields of the SongLyrics search. The search text comes from

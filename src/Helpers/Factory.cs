@@ -11,9 +11,9 @@ namespace XMusicsLyrics.Helpers
         /// </summary>
         public SuggestClass Create(string json)
         {
-            var json2 = JArray.Parse(json);
-            var search = json2[0].ToString();
-            var terms = json2[1].ToArray().Select(item => item.ToString()).ToArray();
+            var array = JArray.Parse(json);
+            var search = array[0].ToString();
+            var terms = array[1].ToArray().Select(item => item.ToString()).ToArray();
             return new SuggestClass { Search = search, Terms = terms };
         }
     }

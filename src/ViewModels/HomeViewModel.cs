@@ -219,10 +219,8 @@ namespace XMusicsLyrics.ViewModels
         {
             try
             {
-                var response = args.HtmlPage;
-
                 var suggestFactory = new Factory();
-                var suggest = suggestFactory.Create(response);
+                var suggest = suggestFactory.Create(args.HtmlPage);
 
                 Device.BeginInvokeOnMainThread(() => {
                     Suggestions = suggest.Terms.ToList();

@@ -59,13 +59,13 @@ namespace XMusicsLyrics.ViewModels
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
             IList<LyricFileInfo> fileInfos = _lyricManager.GetLibraryFiles();
-            IList<LyricInfo> keyValues = new List<LyricInfo>();
+            IList<LyricInfo> lyrics = new List<LyricInfo>();
 
             foreach (LyricFileInfo fileInfo in fileInfos)
             {
                 // Every entry is marked IsLocal, because all of them come from files on the
                 // device.
-                keyValues.Add(new LyricInfo
+                lyrics.Add(new LyricInfo
                 {
                     Title = fileInfo.Title,
                     Path = fileInfo.Path,
@@ -76,7 +76,7 @@ namespace XMusicsLyrics.ViewModels
 
             // A fresh collection is assigned rather than edited in place, so SetProperty raises a
             // change and the list rebinds; an empty library gives an empty list, not null.
-            Lyrics = new ReadOnlyObservableCollection<LyricInfo>(new ObservableCollection<LyricInfo>(keyValues));
+            Lyrics = new ReadOnlyObservableCollection<LyricInfo>(new ObservableCollection<LyricInfo>(lyrics));
         }
 
         public override void OnNavigatingTo(INavigationParameters parameters)

@@ -250,9 +250,6 @@ namespace XMusicsLyrics.ViewModels
                 new ToolbarItem {Command = CopyCommand, Order = ToolbarItemOrder.Secondary,Text = AppResources.CopyToClipboard},
                 new ToolbarItem {Command = SendCommand, Order = ToolbarItemOrder.Secondary,Text = AppResources.SendToFriends},
             };
-            // This is the same list as toolbarItems, not a copy, so the Insert below adds Save to
-            // it.
-            var lyrics = toolbarItems;
             if (parameters.ContainsKey(Lyrics))
             {
                 if (parameters[Lyrics] is LyricInfo info)
@@ -274,7 +271,7 @@ namespace XMusicsLyrics.ViewModels
                     {
                         // Save is inserted at index 0 as the only primary item, ahead of the three
                         // secondary items.
-                        lyrics.Insert(0, new ToolbarItem
+                        toolbarItems.Insert(0, new ToolbarItem
                         {
                             Command = SaveCommand,
                             Order = ToolbarItemOrder.Primary,
@@ -296,7 +293,7 @@ namespace XMusicsLyrics.ViewModels
             }
             // A new list instance makes SetProperty see a different reference and raise a change
             // for ToolbarItems.
-            ToolbarItems = new List<ToolbarItem>(lyrics);
+            ToolbarItems = new List<ToolbarItem>(toolbarItems);
 
             // Sends the "ToolbarItems" message with this view model as sender once the list has
             // been replaced.

@@ -18,8 +18,7 @@ namespace XMusicsLyrics.ViewModels
         /// </summary>
         internal void ExecuteNavigation()
         {
-            var param = CommandParameter;
-            NavigateCommand.Execute(param);
+            NavigateCommand.Execute(CommandParameter);
         }
     }
 }

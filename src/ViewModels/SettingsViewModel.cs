@@ -40,7 +40,7 @@ namespace XMusicsLyrics.ViewModels
         {
             // Assigning through the property also writes the value back to settings and refreshes
             // FontSizeText.
-            FontSize = Convert.ToDouble(Settings.AppSettings.FontSize);
+            FontSize = Settings.AppSettings.FontSize;
         }
 
         public override void OnNavigatingTo(INavigationParameters parameters)

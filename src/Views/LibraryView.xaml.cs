@@ -18,7 +18,7 @@ namespace XMusicsLyrics.Views
 
         protected override void OnAppearing()
         {
-            (BindingContext as ViewModelBase).TrackEvent($"{nameof(LibraryView)}");
+            (BindingContext as ViewModelBase).TrackEvent(nameof(LibraryView));
             base.OnAppearing();
         }
 
